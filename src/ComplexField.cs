@@ -1,10 +1,8 @@
-using VectorMath;
 using Grasshopper;
 using System.Numerics;
 using Rhino.Geometry;
 using Grasshopper.Kernel;
 using KangarooSolver;
-using KangarooSolver.Goals;
 using Rhino.Display;
 
 namespace Isopod

@@ -1,5 +1,4 @@
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Parameters;
 using Rhino.Display;
 using System;
 using System.Drawing;

@@ -1,9 +1,7 @@
-using VectorMath;
 using Grasshopper;
 using Rhino.Geometry;
 using Grasshopper.Kernel;
 using KangarooSolver;
-using KangarooSolver.Goals;
 using Rhino.Display;
 
 namespace Isopod

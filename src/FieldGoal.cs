@@ -4,9 +4,7 @@ using System.Linq;
 using KangarooSolver;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using KG=KangarooSolver.Goals;
 using System.Threading.Tasks;
-using Grasshopper.Kernel.Parameters;
 
 namespace Isopod
 {
