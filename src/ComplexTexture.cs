@@ -51,6 +51,8 @@ namespace Isopod
       if (!DA.GetData(0, ref field)) return;
       // Without an input mesh, a 10 by 10 square on world XY with 235 faces per side is textured.
       if (!DA.GetData(1, ref mesh)) mesh = RH.Mesh.CreateFromPlane(RH.Plane.WorldXY, new RH.Interval(0, 10), new RH.Interval(0, 10), 235, 235);
+      // The input mesh is shared upstream, so its texture coordinates are set on a copy.
+      else mesh = mesh.DuplicateMesh();
       double scaleR = 5;
       DA.GetData(2, ref scaleR);
       double scaleI = 5;
@@ -67,7 +69,8 @@ namespace Isopod
       {
         // Without a path, the first file under the package folder whose path contains "checker" is
         // used.
-        string[] files = Directory.EnumerateFiles(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\McNeel\Rhinoceros\packages\8.0\Isopod\", "*", SearchOption.AllDirectories).Where(f => f.Contains("checker")).ToArray();
+        string folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\McNeel\Rhinoceros\packages\8.0\Isopod\";
+        string[] files = Directory.Exists(folder) ? Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories).Where(f => f.Contains("checker")).ToArray() : null;
         // With no path and no match, the component stops here and sets no output.
         if (files == null || files.Count() == 0) return;
         path = files.First();

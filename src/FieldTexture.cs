@@ -47,6 +47,8 @@ namespace Isopod
       string path = "";
       if (!DA.GetData(0, ref field)) return;
       if (!DA.GetData(1, ref mesh)) mesh = RH.Mesh.CreateFromPlane(RH.Plane.WorldXY, new RH.Interval(0, 10), new RH.Interval(0, 10), 235, 235);
+      // The input mesh is shared upstream, so its texture coordinates are set on a copy.
+      else mesh = mesh.DuplicateMesh();
       double scale = 1;
       DA.GetData(2, ref scale);
       // Scale is inverted: the default 0.25 becomes 0.05/0.25 = 0.2. A zero or negative scale is
@@ -56,7 +58,8 @@ namespace Isopod
       if (!DA.GetData(3, ref path))
       {
         // Without a path, the first package file whose path contains "gradient" is used.
-        string[] files = Directory.EnumerateFiles(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\McNeel\Rhinoceros\packages\8.0\Isopod\", "*", SearchOption.AllDirectories).Where(f => f.Contains("gradient")).ToArray();
+        string folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\McNeel\Rhinoceros\packages\8.0\Isopod\";
+        string[] files = Directory.Exists(folder) ? Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories).Where(f => f.Contains("gradient")).ToArray() : null;
         if (files == null || files.Count() == 0) return;
         path = files.First();
       }

@@ -47,13 +47,16 @@ namespace Isopod
       string path = "";
       if (!DA.GetData(0, ref field)) return;
       if (!DA.GetData(1, ref mesh)) mesh = RH.Mesh.CreateFromPlane(RH.Plane.WorldXY, new RH.Interval(0, 10), new RH.Interval(0, 10), 235, 235);
+      // The input mesh is shared upstream, so its texture coordinates are set on a copy.
+      else mesh = mesh.DuplicateMesh();
       double scale = 1;
       DA.GetData(2, ref scale);
 
       if (!DA.GetData(3, ref path))
       {
         // Without a path, the first package file whose path contains "rainbow" is used.
-        string[] files = Directory.EnumerateFiles(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\McNeel\Rhinoceros\packages\8.0\Isopod\", "*", SearchOption.AllDirectories).Where(f => f.Contains("rainbow")).ToArray();
+        string folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\McNeel\Rhinoceros\packages\8.0\Isopod\";
+        string[] files = Directory.Exists(folder) ? Directory.EnumerateFiles(folder, "*", SearchOption.AllDirectories).Where(f => f.Contains("rainbow")).ToArray() : null;
         if (files == null || files.Count() == 0) return;
         path = files.First();
       }

@@ -47,6 +47,8 @@ namespace Isopod
     {
       Mesh mesh = new Mesh();
       if (!DA.GetData(0, ref mesh)) return;
+      // The input mesh is shared upstream, so the culling and triangulation below work on a copy.
+      mesh = mesh.DuplicateMesh();
 
       if (!DA.GetData(1, ref f)) return;
 
@@ -55,6 +57,8 @@ namespace Isopod
       mesh.Vertices.CullUnused();
       // Classification below reads only corners A, B and C, so every face must be a triangle.
       mesh.Faces.ConvertQuadsToTriangles();
+      // Crossing points blend the normals of their edge's ends, so a mesh without normals gets them.
+      if (mesh.Normals.Count == 0) mesh.Normals.ComputeNormals();
 
       int nIter = 12;
       double dist = 0.001;
@@ -75,12 +79,15 @@ namespace Isopod
       for (int e = 0; e < mesh.TopologyEdges.Count; e++)
       {
         Rhino.IndexPair V = mesh.TopologyEdges.GetTopologyVertices(e);
+        // Values, points and normals are per mesh vertex, so each end is read at its first one.
+        V = new Rhino.IndexPair(mesh.TopologyVertices.MeshVertexIndices(V.I)[0], mesh.TopologyVertices.MeshVertexIndices(V.J)[0]);
         // An edge is crossed when its ends lie on opposite sides of zero. A value of exactly 0
         // counts as non-negative.
         if ((vals[V.I] < 0) != (vals[V.J] < 0))
         {
           double t = 0;
           Point3d nP = Utils.rootFind(f, mesh.Vertices.Point3dAt(V.I), mesh.Vertices.Point3dAt(V.J), vals[V.I], vals[V.J], nIter, dist);
+          t = nP.DistanceTo(mesh.Vertices.Point3dAt(V.I)) / mesh.Vertices.Point3dAt(V.I).DistanceTo(mesh.Vertices.Point3dAt(V.J));
           edgePts[e] = tmesh.Vertices.Add(nP);
           Vector3f norm0 = new Vector3f();
           norm0 = mesh.Normals[V.J] * (float)t + mesh.Normals[V.I] * (float)(1 - t);
@@ -114,9 +121,9 @@ namespace Isopod
           if (A0) newPts.Add(face0[j]);
           if (A0 != B0)
           {
-            int e0 = mesh.TopologyEdges.GetEdgeIndex(face0[j], face0[(j + 1) % 3]);
+            int e0 = mesh.TopologyEdges.GetEdgeIndex(mesh.TopologyVertices.TopologyVertexIndex(face0[j]), mesh.TopologyVertices.TopologyVertexIndex(face0[(j + 1) % 3]));
             int p0 = edgePts[e0];
-            if (p0 != 0) newPts.Add(p0);
+            if (p0 != -1) newPts.Add(p0);
           }
         }
         tmesh.Faces.AddFace(newPts.Count == 3 ? new MeshFace(newPts[0], newPts[1], newPts[2]) : new MeshFace(newPts[0], newPts[1], newPts[2], newPts[3]));

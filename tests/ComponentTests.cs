@@ -65,11 +65,11 @@ public class ComponentTests
   [Fact]
   public void FieldTextureBouncesTheScaledValueAndDrawsTheMesh()
   {
-    Mesh mesh = Quad(0.375, 0.625, -0.375, 0.1);
     FieldTexture component = new FieldTexture();
-    Assert.Null(Solve(component, X, mesh, 0.05, "/textures/gradient.png"));
+    Assert.Null(Solve(component, X, Quad(0.375, 0.625, -0.375, 0.1), 0.05, "/textures/gradient.png"));
+    (Mesh mesh, string texture) = Drawn(component);
     Assert.Equal(new[] { 0.875, 0.625, 0.125, 0.6 }, V(mesh));
-    Assert.Equal((mesh, "/textures/gradient.png"), Drawn(component));
+    Assert.Equal("/textures/gradient.png", texture);
     Assert.Equal(mesh.GetBoundingBox(false).Max, component.ClippingBox.Max);
     Assert.Equal(mesh.GetBoundingBox(false).Min, component.ClippingBox.Min);
   }
@@ -118,16 +118,42 @@ public class ComponentTests
   {
     Mesh grid = Mesh.CreateFromPlane(Plane.WorldXY, new Interval(-3, 3), new Interval(-3, 3), 10, 10);
     Mesh cut = (Mesh)Assert.Single(Solve(new isoCutMesh(), grid, Sphere));
+    // The component cuts the edges of the grid's triangles.
+    grid.Faces.ConvertQuadsToTriangles();
     int crossings = Enumerable.Range(0, grid.TopologyEdges.Count).Count(e =>
     {
       Rhino.IndexPair ends = grid.TopologyEdges.GetTopologyVertices(e);
-      return Sphere.ValueAt(grid.Vertices.Point3dAt(ends.I)) < 0 != Sphere.ValueAt(grid.Vertices.Point3dAt(ends.J)) < 0;
+      return Sphere.ValueAt(grid.TopologyVertices[ends.I]) < 0 != Sphere.ValueAt(grid.TopologyVertices[ends.J]) < 0;
     });
     double[] values = Enumerable.Range(0, cut.Vertices.Count).Select(i => Sphere.ValueAt(cut.Vertices.Point3dAt(i))).ToArray();
     Assert.All(values, v => Assert.True(v < 0.001));
     Assert.Equal(crossings, values.Count(v => Math.Abs(v) < 0.001));
     Assert.Equal(cut.Vertices.Count, cut.Normals.Count);
     Assert.True(cut.Faces.Count > 0 && cut.IsValid);
+
+    // Two triangles that share no vertex, so topology vertices are not mesh vertices, with normal Z
+    // at x = 0 and X at x = 2.
+    Mesh unwelded = new Mesh();
+    foreach (Point3d p in new[] { new Point3d(0, 0, 0), new Point3d(2, 0, 0), new Point3d(0, 2, 0), new Point3d(2, 0, 0), new Point3d(2, 2, 0), new Point3d(0, 2, 0) })
+    {
+      unwelded.Vertices.Add(p);
+      unwelded.Normals.Add(p.X == 0 ? Vector3f.ZAxis : Vector3f.XAxis);
+    }
+    unwelded.Faces.AddFace(0, 1, 2);
+    unwelded.Faces.AddFace(3, 4, 5);
+    cut = (Mesh)Assert.Single(Solve(new isoCutMesh(), unwelded, new Fn(P => P.X - 0.5)));
+    Assert.Equal(new[] { 0, 0, 0, 0.5, 0.5, 0.5 }, cut.Vertices.Select(v => Math.Round((double)v.X, 5)).Order());
+    Assert.True(cut.Faces.Count == 2 && cut.IsValid);
+    // Each cut lies a quarter of the way from x = 0, so its normal blends Z and X in that ratio.
+    Assert.All(Enumerable.Range(0, cut.Vertices.Count).Where(i => cut.Vertices[i].X > 0.25), i =>
+    {
+      Assert.Equal(1 / Math.Sqrt(10), cut.Normals[i].X, 5);
+      Assert.Equal(3 / Math.Sqrt(10), cut.Normals[i].Z, 5);
+    });
+
+    // A mesh without normals gets them.
+    cut = (Mesh)Assert.Single(Solve(new isoCutMesh(), Quad(0.375, 0.625, -0.375, 0.1), X));
+    Assert.Equal(cut.Vertices.Count, cut.Normals.Count);
   }
 
   [Fact]
