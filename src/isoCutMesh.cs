@@ -45,7 +45,7 @@ namespace Isopod
 
     protected override void SolveInstance(IGH_DataAccess DA)
     {
-      Mesh mesh = new Mesh();
+      Mesh mesh = null;
       if (!DA.GetData(0, ref mesh)) return;
       // The input mesh is shared upstream, so the culling and triangulation below work on a copy.
       mesh = mesh.DuplicateMesh();
@@ -75,7 +75,7 @@ namespace Isopod
       tmesh.Faces.Clear();
 
       // Holds one slot per topology edge, set to -1 when the edge is not crossed.
-      int[] edgePts = new int[new Point3d[mesh.TopologyEdges.Count].Length];
+      int[] edgePts = new int[mesh.TopologyEdges.Count];
       for (int e = 0; e < mesh.TopologyEdges.Count; e++)
       {
         Rhino.IndexPair V = mesh.TopologyEdges.GetTopologyVertices(e);
@@ -85,12 +85,10 @@ namespace Isopod
         // counts as non-negative.
         if ((vals[V.I] < 0) != (vals[V.J] < 0))
         {
-          double t = 0;
           Point3d nP = Utils.rootFind(f, mesh.Vertices.Point3dAt(V.I), mesh.Vertices.Point3dAt(V.J), vals[V.I], vals[V.J], nIter, dist);
-          t = nP.DistanceTo(mesh.Vertices.Point3dAt(V.I)) / mesh.Vertices.Point3dAt(V.I).DistanceTo(mesh.Vertices.Point3dAt(V.J));
+          double t = nP.DistanceTo(mesh.Vertices.Point3dAt(V.I)) / mesh.Vertices.Point3dAt(V.I).DistanceTo(mesh.Vertices.Point3dAt(V.J));
           edgePts[e] = tmesh.Vertices.Add(nP);
-          Vector3f norm0 = new Vector3f();
-          norm0 = mesh.Normals[V.J] * (float)t + mesh.Normals[V.I] * (float)(1 - t);
+          Vector3f norm0 = mesh.Normals[V.J] * (float)t + mesh.Normals[V.I] * (float)(1 - t);
           norm0.Unitize();
           // Adding one normal per new vertex keeps Normals aligned with Vertices.
           tmesh.Normals.Add(norm0);
