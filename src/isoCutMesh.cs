@@ -88,23 +88,23 @@ namespace Isopod
           Point3d nP = Utils.rootFind(f, mesh.Vertices.Point3dAt(V.I), mesh.Vertices.Point3dAt(V.J), vals[V.I], vals[V.J], nIter, dist);
           double t = nP.DistanceTo(mesh.Vertices.Point3dAt(V.I)) / mesh.Vertices.Point3dAt(V.I).DistanceTo(mesh.Vertices.Point3dAt(V.J));
           edgePts[e] = tmesh.Vertices.Add(nP);
-          Vector3f norm0 = mesh.Normals[V.J] * (float)t + mesh.Normals[V.I] * (float)(1 - t);
-          norm0.Unitize();
+          Vector3f normal = mesh.Normals[V.J] * (float)t + mesh.Normals[V.I] * (float)(1 - t);
+          normal.Unitize();
           // Adding one normal per new vertex keeps Normals aligned with Vertices.
-          tmesh.Normals.Add(norm0);
+          tmesh.Normals.Add(normal);
         }
         else edgePts[e] = -1;
       }
 
       for (int i = 0; i < mesh.Faces.Count; i++)
       {
-        MeshFace face0 = mesh.Faces[i];
+        MeshFace face = mesh.Faces[i];
         // Bits 1, 2 and 4 flag corners A, B and C as non-negative. For example, A<0, B≥0, C<0
         // gives 2. A result of 0 keeps the face whole, and 7 drops it.
-        int type = ((vals[face0.A] < 0) ? 0 : 1) + ((vals[face0.B] < 0) ? 0 : 2) + ((vals[face0.C] < 0) ? 0 : 4);
+        int type = ((vals[face.A] < 0) ? 0 : 1) + ((vals[face.B] < 0) ? 0 : 2) + ((vals[face.C] < 0) ? 0 : 4);
         if (type == 0)
         {
-          tmesh.Faces.AddFace(face0);
+          tmesh.Faces.AddFace(face);
           continue;
         }
         if (type >= 7) continue;
@@ -114,14 +114,14 @@ namespace Isopod
         // preserves winding. One negative corner yields a triangle and two yield a quad.
         for (int j = 0; j < 3; j++)
         {
-          bool A0 = vals[face0[j]] < 0;
-          bool B0 = vals[face0[(j + 1) % 3]] < 0;
-          if (A0) newPts.Add(face0[j]);
-          if (A0 != B0)
+          bool negative = vals[face[j]] < 0;
+          bool nextNegative = vals[face[(j + 1) % 3]] < 0;
+          if (negative) newPts.Add(face[j]);
+          if (negative != nextNegative)
           {
-            int e0 = mesh.TopologyEdges.GetEdgeIndex(mesh.TopologyVertices.TopologyVertexIndex(face0[j]), mesh.TopologyVertices.TopologyVertexIndex(face0[(j + 1) % 3]));
-            int p0 = edgePts[e0];
-            if (p0 != -1) newPts.Add(p0);
+            int edge = mesh.TopologyEdges.GetEdgeIndex(mesh.TopologyVertices.TopologyVertexIndex(face[j]), mesh.TopologyVertices.TopologyVertexIndex(face[(j + 1) % 3]));
+            int crossing = edgePts[edge];
+            if (crossing != -1) newPts.Add(crossing);
           }
         }
         tmesh.Faces.AddFace(newPts.Count == 3 ? new MeshFace(newPts[0], newPts[1], newPts[2]) : new MeshFace(newPts[0], newPts[1], newPts[2], newPts[3]));
