@@ -132,7 +132,7 @@ namespace Isopod
       }
     }
 
-    public override Guid ComponentGuid    {      get { return new Guid("7F5466A8-B4D9-45FA-A6EB-70125DDD2525"); }    }
+    public override Guid ComponentGuid { get { return new Guid("7F5466A8-B4D9-45FA-A6EB-70125DDD2525"); } }
 
     RH.Mesh mesh;
     IComplexField field;
